@@ -40,7 +40,7 @@ namespace KNmSolceWCF
             if (valor is byte[] paquete)
                 return BitConverter.ToString(paquete);
             var arreglo = valor as object[];
-            return arreglo == null ? Convert.ToString(valor) : "[" + string.Join(",", arreglo.Select(Texto)) + "]";
+            return arreglo == null ? Convert.ToString(valor) : "[" + string.Join(",", arreglo.Select(e => e is string ? "'" + e + "'" : Texto(e))) + "]";
         }
 
         private void Llamada(string operacion, params object[] argumentos)
@@ -75,14 +75,14 @@ namespace KNmSolceWCF
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
         {
-            Llamada("Generic", pDataIN);
+            Llamada("Generic", (object)pDataIN);
             pDataOUT = pDataIN;
             return pDataIN.Length;
         }
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Llamada("EjecutarSQL", pDataIN);
+            Llamada("EjecutarSQL", (object)pDataIN);
             pDataOUT = pDataIN;
             pStError = "";
             return pDataIN.Length;
@@ -96,13 +96,13 @@ namespace KNmSolceWCF
 
         public int GenerarRMT(object[] pDataIN)
         {
-            Llamada("GenerarRMT", pDataIN);
+            Llamada("GenerarRMT", (object)pDataIN);
             return pDataIN.Length;
         }
 
         public void AsignaEmpresa(object[] pDataIN)
         {
-            Llamada("AsignaEmpresa", pDataIN);
+            Llamada("AsignaEmpresa", (object)pDataIN);
             empresa = Texto(pDataIN);
             Console.WriteLine("empresa asignada: " + empresa);
         }
@@ -135,7 +135,7 @@ namespace KNmSolceWCF
 
         public object AS_DataRequest(string ProviderName, object[] Data)
         {
-            Proveedor("AS_DataRequest", ProviderName, Data);
+            Proveedor("AS_DataRequest", ProviderName, (object)Data);
             return Texto(Data);
         }
 
