@@ -4,7 +4,6 @@
 using System;
 using System.Linq;
 using System.ServiceModel;
-using System.ServiceModel.Description;
 using System.Threading;
 using KNmSolceBD.ServiceReference;
 
@@ -23,7 +22,6 @@ namespace KNmSolceWCF
             proveedores = pProveedores;
             var host = new ServiceHost(typeof(KNmSolceWCF));
             host.AddServiceEndpoint(typeof(IProgramGatewayService), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + puerto + "/");
-            host.Description.Behaviors.Find<ServiceDebugBehavior>().IncludeExceptionDetailInFaults = true;
             host.Open();
             return host;
         }
