@@ -29,10 +29,16 @@ namespace KNmSolceBD.Tests
             host.Abort();
         }
 
-        private KNmSolce Conectar(string usuario = "admin")
+        private KNmSolce Nuevo()
         {
             var kNmSolce = new KNmSolce();
             kNmSolce.Set_Appserver("localhost", puerto.ToString());
+            return kNmSolce;
+        }
+
+        private KNmSolce Conectar(string usuario = "admin")
+        {
+            var kNmSolce = Nuevo();
             object dataOut;
             string error;
             kNmSolce.ProgramLogin(new object[] { usuario, "clave" }, out dataOut, out error);
@@ -57,8 +63,7 @@ namespace KNmSolceBD.Tests
         [Fact]
         public void ConectaEIngresa()
         {
-            var kNmSolce = new KNmSolce();
-            kNmSolce.Set_Appserver("localhost", puerto.ToString());
+            var kNmSolce = Nuevo();
             object dataOut;
             string error;
             Assert.Equal(0, kNmSolce.ProgramLogin(new object[] { "admin", "clave" }, out dataOut, out error));
@@ -69,8 +74,7 @@ namespace KNmSolceBD.Tests
         [Fact]
         public void IngresoRechazado()
         {
-            var kNmSolce = new KNmSolce();
-            kNmSolce.Set_Appserver("localhost", puerto.ToString());
+            var kNmSolce = Nuevo();
             object dataOut;
             string error;
             Assert.Equal(1, kNmSolce.ProgramLogin(new object[] { "", "clave" }, out dataOut, out error));
@@ -175,8 +179,7 @@ namespace KNmSolceBD.Tests
         [Fact]
         public void FallosDelServidorLleganComoCOMException()
         {
-            var kNmSolce = new KNmSolce();
-            kNmSolce.Set_Appserver("localhost", puerto.ToString());
+            var kNmSolce = Nuevo();
             Assert.Contains("debe ingresar primero", Assert.Throws<COMException>(() => kNmSolce.BuscarFechaServidor()).Message);
             Assert.Contains("proveedor no encontrado: Nada", Assert.Throws<COMException>(() => Conectar().AS_DataRequest("Nada", new object[] { "x" })).Message);
         }
