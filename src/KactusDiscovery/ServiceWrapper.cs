@@ -12,6 +12,7 @@ namespace KactusDiscovery
 
         public ServiceWrapper(string valueA, string valueB)
         {
+            // Sin seguridad de transporte, como el endpoint del gateway: usuario, clave y SQL viajan sin cifrar.
             var binding = new NetTcpBinding(SecurityMode.None);
             var address = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/");
             Channel = new ChannelFactory<T>(binding, address).CreateChannel();
