@@ -13,7 +13,7 @@ namespace KNmSolceBD
     public interface IKNmSolce
     {
         #region "AppServer"
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         #endregion "AppServer"
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
@@ -39,8 +39,8 @@ namespace KNmSolceBD
         private Object g_data_in;
         private Object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
         public object AS_ApplyUpdates(string ProviderName, Object Delta, int MaxErrors, out int ErrorCount, ref Object OwnerData)
         {
             try
@@ -537,18 +537,18 @@ namespace KNmSolceBD
         #region "AppServer"
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);          
+            Set_Appserver(g_servidor, g_puerto);          
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             };
            
         }
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = (new ServiceWrapper<IProgramGatewayService>(valueA, valueB)).Channel;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
+            com = (new ServiceWrapper<IProgramGatewayService>(pStServidor, pStPuerto)).Channel;
         }
         #endregion "AppServer"
 
