@@ -96,11 +96,11 @@ namespace KNmSolceBD
         {
             if (CommandText == null)
             {
-                CommandText = Convert.ToString("");
+                CommandText = "";
             }
             if (Params is DBNull)
             {
-                Params = Convert.ToString("");
+                Params = "";
             }
             var arrprograma = Params as object[];
 
@@ -541,7 +541,7 @@ namespace KNmSolceBD
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
-            };
+            }
            
         }
         public void Set_Appserver(string pStServidor, string pStPuerto)
@@ -562,7 +562,7 @@ namespace KNmSolceBD
                 if (((System.ServiceModel.IClientChannel)com).State == System.ServiceModel.CommunicationState.Faulted)
                     ((System.ServiceModel.IClientChannel)com).Abort();
                 else
-                    ((System.ServiceModel.ICommunicationObject)(System.ServiceModel.IClientChannel)com).Close();
+                    ((System.ServiceModel.IClientChannel)com).Close();
             }
         }
     }
