@@ -153,8 +153,7 @@ namespace KNmSolceBD
             }
             try
             {
-                var result = com.AS_DataRequest(ProviderName, dataarr);
-                return result;
+                return com.AS_DataRequest(ProviderName, dataarr);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -163,8 +162,7 @@ namespace KNmSolceBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                var result = com.AS_DataRequest(ProviderName, dataarr);
-                return result;
+                return com.AS_DataRequest(ProviderName, dataarr);
             }
             catch (System.TimeoutException e)
             {
@@ -180,8 +178,7 @@ namespace KNmSolceBD
         {
             try
             {
-                var result = com.AS_GetProviderNames();
-                return result;
+                return com.AS_GetProviderNames();
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -190,8 +187,7 @@ namespace KNmSolceBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                var result = com.AS_GetProviderNames();
-                return result;
+                return com.AS_GetProviderNames();
             }
             catch (System.TimeoutException e)
             {
@@ -207,8 +203,7 @@ namespace KNmSolceBD
         {
             try
             {
-                var result = com.AS_GetParams(ProviderName, ref OwnerData);
-                return result;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -217,8 +212,7 @@ namespace KNmSolceBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                var result = com.AS_GetParams(ProviderName, ref OwnerData);
-                return result;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (System.TimeoutException e)
             {
@@ -234,8 +228,7 @@ namespace KNmSolceBD
         {
             try
             {
-                var result = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return result;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -244,8 +237,7 @@ namespace KNmSolceBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                var result = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return result;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (System.TimeoutException e)
             {
@@ -441,9 +433,7 @@ namespace KNmSolceBD
 
                 data_in = (object[])pDataIN;
 
-                var result = com.GenerarRMT(data_in);
-
-                return result;
+                return com.GenerarRMT(data_in);
             }
             catch (System.ServiceModel.FaultException e)
             {
