@@ -102,16 +102,16 @@ namespace KNmSolceBD
             {
                 Params = "";
             }
-            var arrprograma = Params as object[];
+            var arrParams = Params as object[];
 
-            if (arrprograma == null || Params is DBNull)
+            if (arrParams == null || Params is DBNull)
             {
-                arrprograma = new object[1];
-                arrprograma[0] = Params;
+                arrParams = new object[1];
+                arrParams[0] = Params;
             }
             try
             {
-                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrprograma, ref OwnerData);
+                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 Params = "";
                 return result;
             }
@@ -122,14 +122,14 @@ namespace KNmSolceBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrprograma, ref OwnerData);
+                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 Params = "";
                 return result;
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
-                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrprograma, ref OwnerData);
+                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 Params = "";
                 return result;
             }
